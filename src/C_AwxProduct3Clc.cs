@@ -325,8 +325,7 @@ namespace renvofen.micaps3
                 }
                 else if (map.projType == 1001 || map.projType == 1003)
                 {
-                    // The second argument is twice the data width, passed through to MakeBitmapL.
-                    _canvas.bitmap = ParseAWXFile.MakeBitmapL(_canvas.dataWidth, _canvas.dataWidth * 2,
+                    _canvas.bitmap = ParseAWXFile.MakeBitmapL(_canvas.dataWidth, _canvas.dataHeight,
                         _canvas.canvasWidth, _canvas.canvasHeight,
                         (float)_canvas.lonLeft, (float)_canvas.lonRight, (float)_canvas.latUp, (float)_canvas.latDown,
                         _canvas.canvasMinX, _canvas.latInv,
