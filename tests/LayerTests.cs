@@ -132,16 +132,22 @@ public class LayerTests
         Assert.Equal(120, property.右边经度);
     }
 
+    // 点一下拿起，移动，再点一下放下
+    static void Drag(C_AwxProduct3Clc layer, C_Map map, float lon, float lat, float toLon, float toLat)
+    {
+        Point take = Pixel(map, lon, lat), drop = Pixel(map, toLon, toLat);
+        layer.ProcessMouseDown(0, 0, 0, take.X, take.Y);
+        layer.ProcessMouseMove(0, 0, 0, drop.X, drop.Y);
+        layer.ProcessMouseDown(0, 0, 0, drop.X, drop.Y);
+    }
+
     [Fact]
     public void DraggingTheWestEdge_MovesTheWindow()
     {
         C_Map map = Map(1001);
         C_AwxProduct3Clc layer = Open(map);
         C_AwxProduct3Clc_Property property = (C_AwxProduct3Clc_Property)layer.GetPropertyInstance();
-        Point take = Pixel(map, 100, 30), drop = Pixel(map, 105, 30);
-        layer.ProcessMouseDown(0, 0, 0, take.X, take.Y);
-        layer.ProcessMouseMove(0, 0, 0, drop.X, drop.Y);
-        layer.ProcessMouseDown(0, 0, 0, drop.X, drop.Y);
+        Drag(layer, map, 100, 30, 105, 30);
         Assert.Equal(105, property.左边经度, 0);
         Assert.Equal(120, property.右边经度);
     }
@@ -152,14 +158,12 @@ public class LayerTests
         C_Map map = Map(1005);
         C_AwxProduct3Clc layer = Open(map);
         C_AwxProduct3Clc_Property property = (C_AwxProduct3Clc_Property)layer.GetPropertyInstance();
-        Point north = Pixel(map, 110, 40), beyond = Pixel(map, 110, 48), centre = Pixel(map, 110, 30), inside = Pixel(map, 110, 35);
+        Point north = Pixel(map, 110, 40), beyond = Pixel(map, 110, 48);
         layer.ProcessMouseDown(0, 0, 0, north.X, north.Y);
         layer.ProcessMouseMove(0, 0, 0, beyond.X, beyond.Y);
         Assert.Equal(40, property.m_borderline.m_currentLatN);
         layer.ProcessMouseDown(0, 0, 0, beyond.X, beyond.Y);
-        layer.ProcessMouseDown(0, 0, 0, centre.X, centre.Y);
-        layer.ProcessMouseMove(0, 0, 0, inside.X, inside.Y);
-        layer.ProcessMouseDown(0, 0, 0, inside.X, inside.Y);
+        Drag(layer, map, 110, 30, 110, 35);
         Assert.Equal(new float[] { 100, 120, 40, 20 }, new float[] { property.左边经度, property.右边经度, property.上边纬度, property.下边纬度 });
         Assert.Equal(new float[] { 100, 120, 40, 20 }, new float[] { property.m_borderline.m_currentLonW, property.m_borderline.m_currentLonE, property.m_borderline.m_currentLatN, property.m_borderline.m_currentLatS });
     }
