@@ -81,8 +81,7 @@ namespace Satellite
         {
             if (_heldEdge == 0)
             {
-                int near = NearEdge(lon, lat);
-                view.Cursor = near == 0 ? Cursors.Default : near <= 2 ? Cursors.SizeWE : Cursors.SizeNS;
+                view.Cursor = EdgeCursor(NearEdge(lon, lat));
                 return;
             }
             lon = Math.Min(Math.Max(lon, _dataLonW), _dataLonE);
@@ -95,7 +94,7 @@ namespace Satellite
                 default: m_currentLatS = lat; break;
             }
             m_borderChanged = true;
-            view.Cursor = _heldEdge <= 2 ? Cursors.SizeWE : Cursors.SizeNS;
+            view.Cursor = EdgeCursor(_heldEdge);
             view.Refresh();
         }
         /// <summary>
@@ -109,6 +108,11 @@ namespace Satellite
             {
                 view.Cursor = Cursors.Default;
             }
+        }
+
+        private static Cursor EdgeCursor(int edge)
+        {
+            return edge == 0 ? Cursors.Default : edge <= 2 ? Cursors.SizeWE : Cursors.SizeNS;
         }
 
         private int NearEdge(float lon, float lat)
