@@ -100,13 +100,10 @@ namespace renvofen.micaps3
         /// <returns></returns>
         private bool UpdateLocation()
         {
-            // Clears the flag before the size check, so a window smaller than 10 cells is not
-            // retried until a range setter raises the flag again.
             if (!_property.m_needUpdateLocation)
             {
                 return true;
             }
-            _property.m_needUpdateLocation = false;
             //左右上下经度
             _canvas.lonLeft = _property.左边经度;
             _canvas.lonRight = _property.右边经度;
@@ -127,6 +124,8 @@ namespace renvofen.micaps3
             {
                 return false;
             }
+            // Cleared only here, so a window smaller than 10 cells is retried on every draw.
+            _property.m_needUpdateLocation = false;
             _canvas.indexArray = new byte[_canvas.dataWidth * _canvas.dataHeight];
             for (int i = 0; i < _canvas.dataHeight; i++)
             {
@@ -310,6 +309,10 @@ namespace renvofen.micaps3
                || _canvas.currentCenterLon != map.centerLon
                || _canvas.currentCenterLat != map.centerLat)
             {
+                if (_canvas.bitmap != null)
+                {
+                    _canvas.bitmap.Dispose();
+                }
                 if (map.projType == 1005)
                 {
                     _canvas.bitmap = ParseAWXFile.MakeBitmapE(_canvas.dataWidth, _canvas.dataHeight, _canvas.indexArray);

@@ -179,9 +179,7 @@ namespace renvofen.micaps3
             set
             {
                 _lonR = value;
-                // This tests _lonL against m_dataLonL, not _lonR, so an out-of-range west edge
-                // also resets the east edge.
-                if (_lonR < _lonL + 1.0f || _lonL < m_dataLonL || _lonR > m_dataLonR)
+                if (_lonR < _lonL + 1.0f || _lonR < m_dataLonL || _lonR > m_dataLonR)
                 {
                     _lonR = m_dataLonR;
                 }
@@ -200,7 +198,7 @@ namespace renvofen.micaps3
             set
             {
                 _latU = value;
-                if (_latU < _latD + 1.0f || _latD < m_dataLatD || _latU > m_dataLatU)
+                if (_latU < _latD + 1.0f || _latU < m_dataLatD || _latU > m_dataLatU)
                 {
                     _latU = m_dataLatU;
                 }
@@ -219,9 +217,7 @@ namespace renvofen.micaps3
             set
             {
                 _latD = value;
-                // This tests _latU against m_dataLatU, so an out-of-range north edge also resets
-                // the south edge.
-                if (_latD > _latU - 1.0f || _latD < m_dataLatD || _latU > m_dataLatU)
+                if (_latD > _latU - 1.0f || _latD < m_dataLatD || _latD > m_dataLatU)
                 {
                     _latD = m_dataLatD;
                 }

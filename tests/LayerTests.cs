@@ -130,6 +130,13 @@ public class LayerTests
         property.右边经度 = 125;
         Assert.Equal(100, property.左边经度);
         Assert.Equal(120, property.右边经度);
+        // 不足 10 格的窗口不画，平移后也不画
+        property.左边经度 = 115;
+        Draw(layer);
+        map.centerLon = 112;
+        screen = Draw(layer);
+        AssertColour(Background, screen, map, 117, 35);
+        AssertColour(Background, screen, map, 117, 25);
     }
 
     // 点一下拿起，移动，再点一下放下
