@@ -330,7 +330,7 @@ namespace renvofen.micaps3
                 {
                     _canvas.bitmap = ParseAWXFile.MakeBitmapL(_canvas.dataWidth, _canvas.dataHeight,
                         _canvas.canvasWidth, _canvas.canvasHeight,
-                        (float)_canvas.lonLeft, (float)_canvas.lonRight, (float)_canvas.latUp, (float)_canvas.latDown,
+                        _canvas.lonLeft, _canvas.lonRight, _canvas.latUp, _canvas.latDown,
                         _canvas.canvasMinX, _canvas.latInv,
                         _canvas.canvasMinY, map,
                         _canvas.indexArray);
