@@ -346,26 +346,8 @@ namespace renvofen.micaps3
                 bitmapGL.LoadBmp(_canvas.bitmap, 0, 0, _canvas.canvasWidth + 0.5f, _canvas.canvasHeight + 0.5f);
             }
 
-            float x2 = _canvas.canvasMinX;
-            float y2 = _canvas.canvasMinY;
-            if (map.projType == 1005)
-            {
-                x2 = _canvas.canvasMinX;
-                y2 = _canvas.canvasMinY;
-            }
-            else if (map.projType == 1002)
-            {
-                x2 = _canvas.canvasMinX;
-                y2 = _canvas.canvasMinY;
-            }
-            else if (map.projType == 1001 || map.projType == 1003)
-            {
-                x2 = _canvas.canvasMinX;
-                y2 = _canvas.canvasMinY;
-            }
-
-            bitmapGL.Translate(x2, y2, 0);
-            pDC.DrawImage(bitmapGL, x2, y2, (int)(_canvas.canvasWidth + .5f), (int)(_canvas.canvasHeight + .5f), 1);
+            bitmapGL.Translate(_canvas.canvasMinX, _canvas.canvasMinY, 0);
+            pDC.DrawImage(bitmapGL, _canvas.canvasMinX, _canvas.canvasMinY, _canvas.canvasWidth, _canvas.canvasHeight, 1);
         }
         public override void Draw(GLGraphics pDC)
         {
